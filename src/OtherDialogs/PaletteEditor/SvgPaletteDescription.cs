@@ -1,0 +1,4 @@
+namespace DevExpress.XtraEditors.OtherDialogs.PaletteEditor {
+    class SvgPaletteDescription {
+    }
+}
