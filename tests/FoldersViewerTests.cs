@@ -272,5 +272,8 @@ public class FoldersViewerTests : IDisposable {
         Assert.True(Directory.Exists(Path.Combine(root, "a/b")));
         Assert.NotNull(Node("a/b"));
         Assert.Null(Node("b"));
+        viewer.Drop(Path.Combine(root, "a/b"), Node("empty"));
+        Expand("empty");
+        Assert.NotNull(Node("empty/b"));
     }
 }

@@ -38,6 +38,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
     class FolderTreeListNode : CustomTreeListNode {
         public FolderTreeListNode(int id, TreeListNodes owner, IShellObjectFolder folder) : base(id, owner) {
             this.ShellFolder = folder;
+            this.SubscribeSubFoldersEvents();
         }
         public IShellObjectFolder ShellFolder { get; }
         public bool WasInit { get; set; }
@@ -54,7 +55,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
             this.ShellFolder.SubFoldersInfo.CollectionChanged += SubFoldersInfo_CollectionChanged;
         }
         void SubFoldersInfo_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            if(e.Action == NotifyCollectionChangedAction.Add)
+            if(e.Action == NotifyCollectionChangedAction.Add && this.WasInit)
                 TreeListHelper.FillNodes(this.TreeList, e.NewItems.Cast<IShellObjectFolder>(), this.Id, ((FoldersViewer)this.TreeList).ActualFilters);
             var removed = this.Nodes.OfType<FolderTreeListNode>().Where(x => e.OldItems != null && e.OldItems.Contains(x.ShellFolder)).ToList();
             foreach(var node in removed) {

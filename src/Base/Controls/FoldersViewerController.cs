@@ -16,14 +16,13 @@ namespace DevExpress.XtraEditors.Base.Controls {
             var folder = FileOperationHelper.Instance.CreateNewFolder(node != null ? node.ShellFolder : currentFolder);
             if(node == null)
                 return;
-            node.HasChildren = true;
+            if(!node.WasInit)
+                node.Expanded = false;
             node.Expanded = true;
             (node.FillNodesTask ?? Task.FromResult(0)).ContinueWith(task => {
                 var newNode = node.Nodes.OfType<FolderTreeListNode>().FirstOrDefault(x => x.ShellFolder == folder);
-                if(newNode == null) {
-                    newNode = (FolderTreeListNode)TreeListHelper.FillNodes(this.viewer, new[] { folder }, node.Id, null)[0];
-                    node.SubscribeSubFoldersEvents();
-                }
+                if(newNode == null)
+                    return;
                 this.viewer.FocusedNode = newNode;
                 this.viewer.ProcessRename();
             }, TaskScheduler.FromCurrentSynchronizationContext());
