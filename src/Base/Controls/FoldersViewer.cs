@@ -413,7 +413,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
                 this.DestroyDragDropHelper();
                 this.allowDragDropCore = value;
                 if (allowDragDropCore)
-                    dragDropHelper = new DragAndDropHelper(this, this.CreateTargetInfo);
+                    dragDropHelper = new DragAndDropHelper(this, this.CreateTargetInfo) { ShowConfirmationDialog = showConfirmationDialogCore };
             }
         }
         void DestroyDragDropHelper() {
