@@ -236,18 +236,18 @@ namespace DevExpress.Dialogs.Core.Multithreading {
         public CachedBitmapImageEntry GetImageEntry(IShellObject item, SizeF scale) {
             var size = Size.Round(new SizeF(16 * scale.Width, 16 * scale.Height));
             Bitmap image;
-            if(cache.TryGetValue(item, out image))
-                return new CachedBitmapImageEntry(image == null ? new Bitmap(size.Width, size.Height) : new Bitmap(image));
-            cache[item] = null;
-            updateUiTaskCreator(new ContinuationTaskInfo<CachedBitmapImageEntry> {
-                CalculationTask = Task.Run(() => {
-                    var bitmap = new Bitmap(size.Width, size.Height);
-                    using(var g = Graphics.FromImage(bitmap)) g.Clear(Color.Goldenrod); // no shell icons here: a plain square
-                    return new CachedBitmapImageEntry(bitmap);
-                }),
-                UpdateConsumer = entry => cache[item] = entry.Bitmap
-            });
-            return new CachedBitmapImageEntry(new Bitmap(size.Width, size.Height));
+            if(!cache.TryGetValue(item, out image)) {
+                cache[item] = null;
+                updateUiTaskCreator(new ContinuationTaskInfo<CachedBitmapImageEntry> {
+                    CalculationTask = Task.Run(() => {
+                        var bitmap = new Bitmap(size.Width, size.Height);
+                        using(var g = Graphics.FromImage(bitmap)) g.Clear(Color.Goldenrod); // no shell icons here: a plain square
+                        return new CachedBitmapImageEntry(bitmap);
+                    }),
+                    UpdateConsumer = entry => cache[item] = entry.Bitmap
+                });
+            }
+            return new CachedBitmapImageEntry(image == null ? new Bitmap(size.Width, size.Height) : new Bitmap(image));
         }
     }
 }
