@@ -328,7 +328,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
         void FoldersViewer_HiddenEditor(object sender, EventArgs e) {
             DisableEditing();
         }
-        void ExpandByKeyboars() {
+        void ExpandByKeyboard() {
             if(this.FocusedNode != null) {
                 if(this.FocusedNode.HasChildren) {
                     if(this.FocusedNode.Expanded)
@@ -354,7 +354,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
                     this.EnableEditing();
                     break;
                 case Keys.Right:
-                    this.ExpandByKeyboars();
+                    this.ExpandByKeyboard();
                     break;
                 case Keys.Left:
                     this.CollapseByKeyboard();
