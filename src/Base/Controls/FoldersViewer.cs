@@ -184,7 +184,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
                 }, info.Token, TaskContinuationOptions.ExecuteSynchronously | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.NotOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
         }
         void FoldersViewer_CustomDrawNodeImages(object sender, CustomDrawNodeImagesEventArgs e) {
-            var node = ((CustomTreeListNode)e.Node);
+            var node = (CustomTreeListNode)e.Node;
             using(var ie = node.GetImageEntry(DevExpress.Dialogs.Core.View.ViewMode.Content, ScaleFactor, imageEntryAsyncCalculationManager)) {
                 var colorMatrix = node.TransparentImage ? transparentImageColorMatrix : normalMatrix;
                 var imageRect = RectangleF.Inflate(e.StateRect, -(e.StateRect.Width - ie.Bitmap.Width) / 2, -(e.StateRect.Height - ie.Bitmap.Height) / 2);
@@ -200,7 +200,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
             var collectionLink = node.ShellFolder.SubFoldersInfo;
             node.FillNodesTask = collectionLink.GetCollectionLinkCalculationInfo().CalculationTask
                 .ContinueWith(task => {
-                    var ds = ((Task<ISupportDisposeItemsCollection<IShellObjectFolder>>)task).Result;
+                    var ds = task.Result;
                     this.UpdateNodesAsync(e, ds);
                 }, TaskContinuationOptions.OnlyOnRanToCompletion);
         }
@@ -386,8 +386,7 @@ namespace DevExpress.XtraEditors.Base.Controls {
             return tagInfo.IsCustomPlace ? CreateCustomPlaceNode(nodeId, owner) : CreateFolderNode(nodeId, owner, tagInfo.Folder);
         }
         static TreeListNode CreateCustomPlaceNode(int nodeId, TreeListNodes owner) {
-            var node = new CustomPlaceTreeListNode(nodeId, owner);
-            return node;
+            return new CustomPlaceTreeListNode(nodeId, owner);
         }
         static TreeListNode CreateFolderNode(int nodeId, TreeListNodes owner, IShellObjectFolder folder) {
             return new FolderTreeListNode(nodeId, owner, folder);
