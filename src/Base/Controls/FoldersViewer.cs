@@ -56,7 +56,6 @@ namespace DevExpress.XtraEditors.Base.Controls {
             this.OptionsFind.AllowIncrementalSearch = true;
             this.incrementalSearchBehavior = new IncrementalSearchBehavior<FoldersViewer, KeyPressEventHandler>(this, IncrementalSearchTraits.WinIncrementalSearchTreeViewTraits);
 
-            this.OptionsFind.AllowIncrementalSearch = true;
             this.InitDragDrop();
 
             this.contextMenuProvider = this.CreateContextMenuProvider();
